@@ -1,0 +1,11 @@
+namespace TravelMate
+{
+    /// <summary>
+    /// Unit for distance results, either miles or kilometres.
+    /// </summary>
+    public enum GeoCodeCalcMeasurement
+    {
+        Miles,
+        Kilometers
+    }
+}
