@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Windows.Threading;
+using WindowsPhone;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TravelMate.Tests
+{
+    /// <summary>
+    /// Starts the app on the stand-in phone with the given location setting and GPS position,
+    /// and captures what the phone writes.
+    /// </summary>
+    public abstract class PhoneTest : IDisposable
+    {
+        readonly TextWriter console = Console.Out;
+        protected readonly StringWriter Output = new StringWriter();
+        protected Phone Phone;
+
+        protected PhoneTest()
+        {
+            Console.SetOut(Output);
+        }
+
+        protected Phone Start(bool? enableLocation, string location = null)
+        {
+            Dispatcher.Run(TimeSpan.FromMilliseconds(50));
+            Environment.SetEnvironmentVariable("PHONE_LOCATION", location);
+            IsolatedStorageSettings.ApplicationSettings.Remove("EnableLocation");
+            if (enableLocation != null)
+            {
+                IsolatedStorageSettings.ApplicationSettings["EnableLocation"] = enableLocation.Value;
+            }
+            Phone = Phone.Start();
+            return Phone;
+        }
+
+        protected T Get<T>(string name)
+        {
+            return (T)Phone.Page.FindName(name);
+        }
+
+        /// <summary>
+        /// Does the action as the phone's user and runs the app until the condition holds.
+        /// </summary>
+        protected void Do(string action, Func<bool> until = null)
+        {
+            Phone.Do(action);
+            Assert.True(Phone.Run(until), "timed out after: " + action);
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(console);
+        }
+    }
+}
