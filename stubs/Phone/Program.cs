@@ -1,12 +1,23 @@
-// The stand-in phone's start: it starts the app, prints the screen, then reads the user's actions
-// from standard input, one a line, and prints the screen after each. At the end the app closes.
+// The stand-in phone's start: it starts the Google services' stand-in and points the phone's
+// network at it, starts the app, prints the screen, then reads the user's actions from standard
+// input, one a line, and prints the screen after each. At the end the app closes.
 using System;
+using GoogleApis;
 
 namespace WindowsPhone
 {
     public static class Program
     {
         public static int Main()
+        {
+            using (ApiServer server = ApiServer.Start())
+            {
+                PhoneNetwork.PointAt(server.BaseUrl);
+                return Run();
+            }
+        }
+
+        static int Run()
         {
             try
             {

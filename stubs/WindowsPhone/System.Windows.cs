@@ -167,13 +167,14 @@ namespace System.Windows.Threading
 
         /// <summary>
         /// Runs the UI queue on the calling thread until nothing has come for the idle time, or,
-        /// with a condition, until it holds (false when the wait for it timed out). An exception
-        /// raises Application.UnhandledException and, unless handled, ends the app: it is thrown.
+        /// with a condition, until it holds and the queue is empty (false when the wait timed
+        /// out). An exception raises Application.UnhandledException and, unless handled, ends the
+        /// app: it is thrown.
         /// </summary>
         public static bool Run(TimeSpan idle, Func<bool> until = null)
         {
             Action next;
-            while (until == null || !until())
+            while (until == null || !until() || queue.Count > 0)
             {
                 if (!queue.TryTake(out next, idle))
                 {

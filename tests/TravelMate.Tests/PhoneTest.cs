@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Windows.Threading;
+using GoogleApis;
 using WindowsPhone;
 using Xunit;
 
@@ -15,9 +16,15 @@ namespace TravelMate.Tests
     /// </summary>
     public abstract class PhoneTest : IDisposable
     {
+        static readonly ApiServer Server = ApiServer.Start();
         readonly TextWriter console = Console.Out;
         protected readonly StringWriter Output = new StringWriter();
         protected Phone Phone;
+
+        static PhoneTest()
+        {
+            PhoneNetwork.PointAt(Server.BaseUrl);
+        }
 
         protected PhoneTest()
         {
@@ -48,7 +55,7 @@ namespace TravelMate.Tests
         protected void Do(string action, Func<bool> until = null)
         {
             Phone.Do(action);
-            Assert.True(Phone.Run(until), "timed out after: " + action);
+            Assert.True(Phone.Run(until ?? (() => true)), "timed out after: " + action);
         }
 
         public void Dispose()

@@ -1,0 +1,68 @@
+using System.Windows;
+using System.Windows.Controls;
+using Xunit;
+
+namespace TravelMate.Tests
+{
+    public class LocationTests : PhoneTest
+    {
+        const string Seattle = "47.6097,-122.3331";
+        const string NearestAddress = "1000 4th Ave, Seattle, WA 98104, USA";
+        const string Toronto = "100 Queen St W, Toronto, ON M5H 2N2, Canada";
+
+        bool Located()
+        {
+            return Phone.Page is MainPage && Get<Canvas>("canvasWait").Visibility == Visibility.Collapsed;
+        }
+
+        [Fact]
+        public void GpsPositionShowsTheNearestAddress()
+        {
+            Start(true, Seattle);
+            Assert.True(Phone.Run(Located));
+
+            Assert.Equal(NearestAddress, Get<TextBlock>("tbMyLocation").Text);
+            Assert.Equal(47.6097, Phone.App.MyLat);
+            Assert.Equal(-122.3331, Phone.App.MyLng);
+            Assert.Equal(NearestAddress, Phone.App.MyLocation);
+        }
+
+        [Fact]
+        public void SetByAddressTakesTheFirstMatchAndBlankIsRefused()
+        {
+            Start(false);
+            Do("tap btnLocation");
+            Do("tap btnSet");
+            Assert.Contains("[message] No address entered.", Output.ToString());
+            Assert.IsType<UpdateLocation>(Phone.Page);
+
+            Do("type tbLocation queen st toronto");
+            Do("tap btnSet", Located);
+            Assert.Equal("1", Phone.Page.NavigationContext.QueryString["set"]);
+            Assert.Equal(Toronto, Get<TextBlock>("tbMyLocation").Text);
+            Assert.Equal(Toronto, Phone.App.MyLocation);
+            Assert.Equal(43.6534, Phone.App.MyLat);
+            Assert.Equal(-79.3841, Phone.App.MyLng);
+        }
+
+        [Fact]
+        public void ResetIsOnlyEnabledWithLocationOnAndBringsTheGpsAddressBack()
+        {
+            Start(false, Seattle);
+            Do("tap btnLocation");
+            Assert.False(Get<Button>("btnReset").IsEnabled);
+
+            Start(true, Seattle);
+            Assert.True(Phone.Run(Located));
+            Do("tap btnLocation");
+            Do("type tbLocation 100 Queen St W");
+            Do("tap btnSet", Located);
+            Do("tap btnLocation");
+            Assert.True(Get<Button>("btnReset").IsEnabled);
+
+            Do("tap btnReset", () => Located() && Phone.App.MyLocation == NearestAddress);
+            Assert.Equal("0", Phone.Page.NavigationContext.QueryString["set"]);
+            Assert.Equal(NearestAddress, Get<TextBlock>("tbMyLocation").Text);
+        }
+    }
+}
