@@ -48,7 +48,15 @@ namespace GoogleApis
 
         static void Answer(HttpListenerContext context)
         {
-            XElement reply = Reply(context.Request.Url.AbsolutePath, context.Request.QueryString);
+            XElement reply;
+            try
+            {
+                reply = Reply(context.Request.Url.AbsolutePath, context.Request.QueryString);
+            }
+            catch (Exception)
+            {
+                reply = new XElement("Response", new XElement("status", "INVALID_REQUEST"));
+            }
             byte[] body = Encoding.UTF8.GetBytes(reply == null ? "Not found" : reply.ToString());
             context.Response.StatusCode = reply == null ? 404 : 200;
             context.Response.ContentType = "text/xml; charset=UTF-8";
@@ -62,6 +70,8 @@ namespace GoogleApis
             {
                 case "/maps/api/geocode/xml":
                     return Geocoding.Answer(query);
+                case "/maps/api/place/search/xml":
+                    return Places.Search(query);
             }
             return null;
         }

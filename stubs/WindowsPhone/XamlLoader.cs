@@ -61,8 +61,10 @@ namespace System.Windows
                 }
                 if (value.StartsWith("{Binding") && item != null)
                 {
-                    string path = value.Trim('{', '}').Substring("Binding".Length).Split(',')[0].Replace("Path=", "").Trim();
-                    value = Convert.ToString(item.GetType().GetProperty(path).GetValue(item));
+                    string[] binding = value.Trim('{', '}').Substring("Binding".Length).Split(',').Select(part => part.Trim()).ToArray();
+                    object bound = item.GetType().GetProperty(binding[0].Replace("Path=", "")).GetValue(item);
+                    string format = binding.Skip(1).FirstOrDefault(part => part.StartsWith("StringFormat="));
+                    value = format == null ? Convert.ToString(bound) : string.Format("{0:" + format.Substring("StringFormat=".Length) + "}", bound);
                 }
                 else if (value.StartsWith("{"))
                 {
