@@ -188,9 +188,7 @@ namespace TravelMate
         {
             PhoneCallTask phoneCallTask = new PhoneCallTask();
 
-            // The text includes the "Phone: " prefix, so the number passed to the call task is not
-            // the bare number.
-            phoneCallTask.PhoneNumber = ((TextBlock)sender).Text;
+            phoneCallTask.PhoneNumber = ((TextBlock)sender).Text.Substring("Phone: ".Length);
 
             phoneCallTask.Show();
 

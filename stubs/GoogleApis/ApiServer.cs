@@ -72,6 +72,8 @@ namespace GoogleApis
                     return Geocoding.Answer(query);
                 case "/maps/api/place/search/xml":
                     return Places.Search(query);
+                case "/maps/api/place/details/xml":
+                    return Places.Details(query);
             }
             return null;
         }

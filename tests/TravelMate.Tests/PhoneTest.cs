@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Threading;
 using GoogleApis;
 using WindowsPhone;
@@ -56,6 +59,22 @@ namespace TravelMate.Tests
         {
             Phone.Do(action);
             Assert.True(Phone.Run(until ?? (() => true)), "timed out after: " + action);
+        }
+
+        /// <summary>
+        /// From the GPS position in Seattle, picks the range and does the search action; gives the
+        /// places listed, or none when the wait overlay stays with a message.
+        /// </summary>
+        protected List<Place> Search(int range, params string[] actions)
+        {
+            Start(true, "47.6097,-122.3331");
+            Assert.True(Phone.Run(() => (Phone.App.MyLocation ?? "") != ""));
+            Do("pick lpRang " + range);
+            foreach (string action in actions)
+            {
+                Do(action, () => Phone.Page is SearchResult ? Get<Canvas>("canvasWait").Visibility == Visibility.Collapsed || Get<TextBlock>("tbWait").Text.StartsWith("No record") : true);
+            }
+            return (Get<ListBox>("PlaceListbox").ItemsSource as List<Place>) ?? new List<Place>();
         }
 
         public void Dispose()

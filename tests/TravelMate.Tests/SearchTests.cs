@@ -8,22 +8,6 @@ namespace TravelMate.Tests
 {
     public class SearchTests : PhoneTest
     {
-        /// <summary>
-        /// From the GPS position in Seattle, picks the range and does the search action; gives the
-        /// places listed, or none when the wait overlay stays with a message.
-        /// </summary>
-        List<Place> Search(int range, params string[] actions)
-        {
-            Start(true, "47.6097,-122.3331");
-            Assert.True(Phone.Run(() => (Phone.App.MyLocation ?? "") != ""));
-            Do("pick lpRang " + range);
-            foreach (string action in actions)
-            {
-                Do(action, () => Phone.Page is SearchResult ? Get<Canvas>("canvasWait").Visibility == Visibility.Collapsed || Get<TextBlock>("tbWait").Text.StartsWith("No record") : true);
-            }
-            return (Get<ListBox>("PlaceListbox").ItemsSource as List<Place>) ?? new List<Place>();
-        }
-
         [Fact]
         public void CategoryLinkListsThePlacesWithinTheRangeNearestFirst()
         {
