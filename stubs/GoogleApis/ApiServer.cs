@@ -74,6 +74,8 @@ namespace GoogleApis
                     return Places.Search(query);
                 case "/maps/api/place/details/xml":
                     return Places.Details(query);
+                case "/ig/api":
+                    return Weather.Answer(query);
             }
             return null;
         }

@@ -83,6 +83,11 @@ namespace WindowsPhone
                 }
                 return;
             }
+            if (!new[] { "tap", "type", "pick", "toggle", "select" }.Contains(words[0]))
+            {
+                Console.WriteLine("[phone] unknown action: " + action);
+                return;
+            }
             string[] args = rest.Split(new[] { ' ' }, 2);
             UIElement element = Find(words[0] == "tap" ? rest : args[0]);
             if (element == null)
@@ -109,14 +114,10 @@ namespace WindowsPhone
             {
                 ((ToggleSwitch)element).IsChecked = ((ToggleSwitch)element).IsChecked != true;
             }
-            else if (words[0] == "select")
+            else
             {
                 ((ListBox)element).SelectedIndex = int.Parse(args[1]);
                 ((UIElement)VisualTreeHelper.GetChild(element, int.Parse(args[1]))).RaiseTap();
-            }
-            else
-            {
-                Console.WriteLine("[phone] unknown action: " + action);
             }
         }
 

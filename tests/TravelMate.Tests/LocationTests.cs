@@ -7,8 +7,7 @@ namespace TravelMate.Tests
     public class LocationTests : PhoneTest
     {
         const string Seattle = "47.6097,-122.3331";
-        const string NearestAddress = "1000 4th Ave, Seattle, WA 98104, USA";
-        const string Toronto = "100 Queen St W, Toronto, ON M5H 2N2, Canada";
+        const string Library = "1000 4th Ave, Seattle, WA 98104, USA";
 
         bool Located()
         {
@@ -21,14 +20,14 @@ namespace TravelMate.Tests
             Start(true, Seattle);
             Assert.True(Phone.Run(Located));
 
-            Assert.Equal(NearestAddress, Get<TextBlock>("tbMyLocation").Text);
+            Assert.Equal(Library, Get<TextBlock>("tbMyLocation").Text);
             Assert.Equal(47.6097, Phone.App.MyLat);
             Assert.Equal(-122.3331, Phone.App.MyLng);
-            Assert.Equal(NearestAddress, Phone.App.MyLocation);
+            Assert.Equal(Library, Phone.App.MyLocation);
         }
 
         [Fact]
-        public void SetByAddressTakesTheFirstMatchAndBlankIsRefused()
+        public void SetByAddressTakesTheFirstMatchKeepsItOnNoMatchAndRefusesBlank()
         {
             Start(false);
             Do("tap btnLocation");
@@ -36,13 +35,19 @@ namespace TravelMate.Tests
             Assert.Contains("[message] No address entered.", Output.ToString());
             Assert.IsType<UpdateLocation>(Phone.Page);
 
-            Do("type tbLocation queen st toronto");
+            Do("type tbLocation 4th Ave, Seattle");
             Do("tap btnSet", Located);
             Assert.Equal("1", Phone.Page.NavigationContext.QueryString["set"]);
-            Assert.Equal(Toronto, Get<TextBlock>("tbMyLocation").Text);
-            Assert.Equal(Toronto, Phone.App.MyLocation);
-            Assert.Equal(43.6534, Phone.App.MyLat);
-            Assert.Equal(-79.3841, Phone.App.MyLng);
+            Assert.Equal(Library, Get<TextBlock>("tbMyLocation").Text);
+            Assert.Equal(Library, Phone.App.MyLocation);
+            Assert.Equal(47.6067, Phone.App.MyLat);
+            Assert.Equal(-122.3325, Phone.App.MyLng);
+
+            Do("tap btnLocation");
+            Do("type tbLocation 1 Nowhere Lane");
+            Do("tap btnSet", Located);
+            Assert.Equal(Library, Get<TextBlock>("tbMyLocation").Text);
+            Assert.Equal(47.6067, Phone.App.MyLat);
         }
 
         [Fact]
@@ -55,14 +60,14 @@ namespace TravelMate.Tests
             Start(true, Seattle);
             Assert.True(Phone.Run(Located));
             Do("tap btnLocation");
-            Do("type tbLocation 100 Queen St W");
+            Do("type tbLocation 100 Queen St W, Toronto");
             Do("tap btnSet", Located);
             Do("tap btnLocation");
             Assert.True(Get<Button>("btnReset").IsEnabled);
 
-            Do("tap btnReset", () => Located() && Phone.App.MyLocation == NearestAddress);
+            Do("tap btnReset", () => Located() && Phone.App.MyLocation == Library);
             Assert.Equal("0", Phone.Page.NavigationContext.QueryString["set"]);
-            Assert.Equal(NearestAddress, Get<TextBlock>("tbMyLocation").Text);
+            Assert.Equal(Library, Get<TextBlock>("tbMyLocation").Text);
         }
     }
 }

@@ -35,18 +35,19 @@ namespace TravelMate.Tests
         [Fact]
         public void PrivacySwitchStoresTheSettingAtOnceAndNextOpensMainPage()
         {
-            Start(false);
+            Start(null);
             Do("tap btnLocation");
             Do("tap btnSettings");
+            Assert.Equal("ON", Get<ToggleSwitch>("toggleSwitchLocation").Content);
+            Assert.True((bool)IsolatedStorageSettings.ApplicationSettings["EnableLocation"]);
+
+            Do("toggle toggleSwitchLocation");
+            Assert.False((bool)IsolatedStorageSettings.ApplicationSettings["EnableLocation"]);
             Assert.Equal("OFF", Get<ToggleSwitch>("toggleSwitchLocation").Content);
 
             Do("toggle toggleSwitchLocation");
             Assert.True((bool)IsolatedStorageSettings.ApplicationSettings["EnableLocation"]);
             Assert.Equal("ON", Get<ToggleSwitch>("toggleSwitchLocation").Content);
-
-            Do("toggle toggleSwitchLocation");
-            Assert.False((bool)IsolatedStorageSettings.ApplicationSettings["EnableLocation"]);
-            Assert.Equal("OFF", Get<ToggleSwitch>("toggleSwitchLocation").Content);
 
             Do("tap btnNext");
             Assert.IsType<MainPage>(Phone.Page);
