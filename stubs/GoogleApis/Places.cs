@@ -16,12 +16,12 @@ namespace GoogleApis
         {
             double[] at = Data.Position(query["location"]);
             double radius = double.Parse(query["radius"], CultureInfo.InvariantCulture);
-            string keyword = query["keyword"];
+            string keyword = query["keyword"] == null ? null : query["keyword"].ToLowerInvariant();
             List<XElement> results = Data.Load("places.xml").Elements("place")
                 .Where(place => Data.Metres(at[0], at[1], Data.Lat(place), Data.Lng(place)) <= radius)
                 .Where(place => keyword == null
                     ? Split(place, "types", ' ').Intersect(query["types"].Split('|')).Any()
-                    : Split(place, "tags", '|').Any(tag => keyword.ToLowerInvariant().Contains(tag)) || ((string)place.Attribute("name")).ToLowerInvariant().Contains(keyword.ToLowerInvariant()))
+                    : Split(place, "tags", '|').Any(tag => keyword.Contains(tag)) || ((string)place.Attribute("name")).ToLowerInvariant().Contains(keyword))
                 .Select(place => new XElement("result",
                     new XElement("name", (string)place.Attribute("name")),
                     new XElement("vicinity", string.Join(",", ((string)place.Attribute("address")).Split(',').Take(2))),

@@ -64,7 +64,7 @@ namespace WindowsPhone
         /// </summary>
         public void Do(string action)
         {
-            App.RootFrame.Dispatcher.BeginInvoke(() => Perform(action));
+            Frame.Dispatcher.BeginInvoke(() => Perform(action));
         }
 
         void Perform(string action)
@@ -89,14 +89,15 @@ namespace WindowsPhone
                 return;
             }
             string[] args = rest.Split(new[] { ' ' }, 2);
-            UIElement element = Find(words[0] == "tap" ? rest : args[0]);
+            string target = words[0] == "tap" ? rest : args[0];
+            UIElement element = Find(target);
             if (element == null)
             {
-                Console.WriteLine("[phone] nothing on the screen is called " + (words[0] == "tap" ? rest : args[0]));
+                Console.WriteLine("[phone] nothing on the screen is called " + target);
             }
             else if (element is Control && !((Control)element).IsEnabled)
             {
-                Console.WriteLine("[phone] " + rest + " is disabled");
+                Console.WriteLine("[phone] " + target + " is disabled");
             }
             else if (words[0] == "tap")
             {
@@ -136,13 +137,15 @@ namespace WindowsPhone
                 yield break;
             }
             yield return element;
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            foreach (UIElement child in Children(element).SelectMany(Visible))
             {
-                foreach (UIElement child in Visible((UIElement)VisualTreeHelper.GetChild(element, i)))
-                {
-                    yield return child;
-                }
+                yield return child;
             }
+        }
+
+        static List<UIElement> Children(UIElement element)
+        {
+            return Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(element)).Select(i => (UIElement)VisualTreeHelper.GetChild(element, i)).ToList();
         }
 
         static string Shown(UIElement element)
@@ -177,7 +180,7 @@ namespace WindowsPhone
                 output.WriteLine(indent + (string.IsNullOrEmpty(name) ? "" : name + ": ") + shown.Replace(Environment.NewLine, Environment.NewLine + indent + "    ")
                     + (element is Control && !((Control)element).IsEnabled ? " (disabled)" : ""));
             }
-            List<UIElement> children = Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(element)).Select(i => (UIElement)VisualTreeHelper.GetChild(element, i)).ToList();
+            List<UIElement> children = Children(element);
             if (element is StackPanel && ((StackPanel)element).Orientation == Orientation.Horizontal && children.All(c => c is TextBlock))
             {
                 output.WriteLine(indent + string.Join(" ", children.Select(c => ((TextBlock)c).Text)));
@@ -223,7 +226,7 @@ namespace WindowsPhone
             }
             if (element is ListBox)
             {
-                return "list of " + VisualTreeHelper.GetChildrenCount(element) + " items";
+                return "list of " + Children(element).Count + " items";
             }
             if (element is Map)
             {

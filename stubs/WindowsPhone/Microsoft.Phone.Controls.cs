@@ -132,11 +132,12 @@ namespace Microsoft.Phone.Controls
 
         void Show(PhoneApplicationPage page)
         {
+            NavigationEventArgs e = new NavigationEventArgs(page.Uri, page);
             Content = page;
-            page.OnNavigatedTo(new NavigationEventArgs(page.Uri, page));
+            page.OnNavigatedTo(e);
             if (Navigated != null)
             {
-                Navigated(this, new NavigationEventArgs(page.Uri, page));
+                Navigated(this, e);
             }
         }
     }
