@@ -101,8 +101,8 @@ namespace TravelMate
             // GeoPositionStatus.Disabled - The user has disabled the location service on their device.
             if (watcher == null)
             {
-                // The watcher is created once and reused on later visits. Default accuracy asks
-                // for no more than the device gives cheaply.
+                // The watcher is created once and reused on later visits while the location
+                // service is on. Default accuracy asks for no more than the device gives cheaply.
                 watcher = new GeoCoordinateWatcher(GeoPositionAccuracy.Default);
                 watcher.StatusChanged += new EventHandler<GeoPositionStatusChangedEventArgs>(watcher_StatusChanged);
             }
@@ -110,9 +110,10 @@ namespace TravelMate
             // Check to see if the location service is disabled.
             if (watcher.Status == GeoPositionStatus.Disabled)
             {
-                // The handler is removed before the message, so no status events from this watcher
-                // are handled afterward.
+                // The handler is removed and the watcher dropped before the message, so the next
+                // visit makes a new watcher, with its handler, once the service is on again.
                 watcher.StatusChanged -= this.watcher_StatusChanged;
+                watcher = null;
                 MessageBox.Show("Location services must be enabled on your phone.");
             }
             else
@@ -211,6 +212,10 @@ namespace TravelMate
             }
             catch (Exception)
             {
+                Dispatcher.BeginInvoke(delegate
+                {
+                    tbWait.Text = "Your address could not be found. Tap 'Change' to enter an address.";
+                });
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Windows;
@@ -62,8 +63,9 @@ namespace TravelMate
                 lng = geo.Split(',')[1];
             }
             // Only a "reference" parameter triggers the details request; without it the map shows
-            // no pushpin, even when name and geo are given.
-            if (queryStrings.ContainsKey("reference"))
+            // no pushpin, even when name and geo are given. Once the pushpin is built, coming back
+            // to the page (after a call or directions) sends no second request.
+            if (queryStrings.ContainsKey("reference") && pushpinContent == null)
             {
                 reference = queryStrings["reference"];
                 string apikey = "YOUR_GOOGLE_PLACES_API_KEY";
@@ -84,8 +86,8 @@ namespace TravelMate
         }
 
         /// <summary>
-        /// Runs on a background thread, so parsing and UI work are sent to the Dispatcher; any
-        /// network or read failure is swallowed and the page simply shows no pushpin.
+        /// Runs on a background thread, so parsing and UI work are sent to the Dispatcher; on any
+        /// network or read failure the page shows no pushpin and says so.
         /// </summary>
         private void ReadWebRequestCallback(IAsyncResult callbackResult)
         {
@@ -105,6 +107,10 @@ namespace TravelMate
             }
             catch (Exception)
             {
+                Dispatcher.BeginInvoke(delegate
+                {
+                    MessageBox.Show("The place's details could not be loaded, try again later.");
+                });
             }
         }
 
@@ -197,7 +203,7 @@ namespace TravelMate
         private void PushpinMap(string lat, string lng, StackPanel content)
         {
             Pushpin p = new Pushpin();
-            GeoCoordinate location = new GeoCoordinate(Convert.ToDouble(lat), Convert.ToDouble(lng));
+            GeoCoordinate location = new GeoCoordinate(Convert.ToDouble(lat, CultureInfo.InvariantCulture), Convert.ToDouble(lng, CultureInfo.InvariantCulture));
             p.Location = location;
 
             HyperlinkButton b = new HyperlinkButton();
@@ -222,7 +228,7 @@ namespace TravelMate
             BingMapsDirectionsTask t = new BingMapsDirectionsTask();
             GeoCoordinate coord = new GeoCoordinate(myLat, myLng);
             LabeledMapLocation a = new LabeledMapLocation(myLocation, coord); t.Start = a;
-            GeoCoordinate coordend = new GeoCoordinate(Convert.ToDouble(lat), Convert.ToDouble(lng));
+            GeoCoordinate coordend = new GeoCoordinate(Convert.ToDouble(lat, CultureInfo.InvariantCulture), Convert.ToDouble(lng, CultureInfo.InvariantCulture));
             LabeledMapLocation b = new LabeledMapLocation(name, coordend); t.End = b; t.Show();
 
         }

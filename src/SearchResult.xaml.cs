@@ -11,6 +11,7 @@ using Microsoft.Phone.Controls;
 using System.Xml.Linq;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO.IsolatedStorage;
 
@@ -86,26 +87,25 @@ namespace TravelMate
                 {
                     // The pipe-separated list goes into the types parameter unescaped. The range
                     // string is used as the radius as given.
-                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString()+"," + myLng.ToString() + "&radius=" + range + "&types=lodging|city_hall|department_store|library|local_government_office|movie_theater|museum|shopping_mall|subway_station|train_station|bank|bar|cafe|food|gas_station|grocery_or_supermarket|restaurant|amusement_park|aquarium|furniture_store|gym|book_store|car_dealer&sensor=false&key=YOUR_API_KEY";
+                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString(CultureInfo.InvariantCulture)+"," + myLng.ToString(CultureInfo.InvariantCulture) + "&radius=" + range + "&types=lodging|city_hall|department_store|library|local_government_office|movie_theater|museum|shopping_mall|subway_station|train_station|bank|bar|cafe|food|gas_station|grocery_or_supermarket|restaurant|amusement_park|aquarium|furniture_store|gym|book_store|car_dealer&sensor=false&key=YOUR_API_KEY";
                 }
                 else if (chose == "cafe")
                 {
-                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString()+"," + myLng.ToString() + "&radius=" + range + "&types=cafe&sensor=false&key=YOUR_API_KEY";
+                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString(CultureInfo.InvariantCulture)+"," + myLng.ToString(CultureInfo.InvariantCulture) + "&radius=" + range + "&types=cafe&sensor=false&key=YOUR_API_KEY";
                 }
                 else if (chose == "gasstation")
                 {
-                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString()+"," + myLng.ToString() + "&radius=" + range + "&types=gas_station&sensor=false&key=YOUR_API_KEY";
+                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString(CultureInfo.InvariantCulture)+"," + myLng.ToString(CultureInfo.InvariantCulture) + "&radius=" + range + "&types=gas_station&sensor=false&key=YOUR_API_KEY";
                 }
                 else if (chose == "lodging")
                 {
-                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString() + "," + myLng.ToString() + "&radius=" + range + "&types=lodging&sensor=false&key=YOUR_API_KEY";
+                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString(CultureInfo.InvariantCulture) + "," + myLng.ToString(CultureInfo.InvariantCulture) + "&radius=" + range + "&types=lodging&sensor=false&key=YOUR_API_KEY";
                 }
                 else
                 {
                     // Fallback for every key without a dedicated type, such as "Attractions" or
-                    // "car rental". The keyword text is inserted without escaping, so its spaces
-                    // and the apostrophe go into the URL as they are.
-                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString() + "," + myLng.ToString() + "&radius=" + range + "&keyword=" + chose + "&sensor=false&key=YOUR_API_KEY";
+                    // "car rental". The keyword text is escaped, so a typed '&' or '#' stays in it.
+                    URL = "https://maps.googleapis.com/maps/api/place/search/xml?location=" + myLat.ToString(CultureInfo.InvariantCulture) + "," + myLng.ToString(CultureInfo.InvariantCulture) + "&radius=" + range + "&keyword=" + Uri.EscapeDataString(chose) + "&sensor=false&key=YOUR_API_KEY";
                 }
                
                
@@ -149,7 +149,10 @@ namespace TravelMate
 
             catch (Exception ee)
             {
-
+                Dispatcher.BeginInvoke(() =>
+                {
+                    tbWait.Text = "The search could not be done, try again later.";
+                });
             }
         }
 
@@ -181,8 +184,8 @@ namespace TravelMate
                 {
                      // Despite the variable name, this holds the distance in miles and feeds
                      // Distance_mile, which drives the sort.
-                     meter = GeoCodeCalc.CalcDistance(myLat, myLng, Convert.ToDouble(place.Lat), Convert.ToDouble(place.Lng), GeoCodeCalcMeasurement.Miles);
-                     km = GeoCodeCalc.CalcDistance(myLat, myLng, Convert.ToDouble(place.Lat), Convert.ToDouble(place.Lng), GeoCodeCalcMeasurement.Kilometers);
+                     meter = GeoCodeCalc.CalcDistance(myLat, myLng, Convert.ToDouble(place.Lat, CultureInfo.InvariantCulture), Convert.ToDouble(place.Lng, CultureInfo.InvariantCulture), GeoCodeCalcMeasurement.Miles);
+                     km = GeoCodeCalc.CalcDistance(myLat, myLng, Convert.ToDouble(place.Lat, CultureInfo.InvariantCulture), Convert.ToDouble(place.Lng, CultureInfo.InvariantCulture), GeoCodeCalcMeasurement.Kilometers);
                      // A fresh Place carrying both distances is stored, rather than the projected
                      // one.
                      Places.Add(new Place(place.Name, place.Vicinity, place.Lat, place.Lng, meter, km, place.Refrence));
@@ -251,9 +254,8 @@ namespace TravelMate
             string name = Places[this.PlaceListbox.SelectedIndex].Name;
             string reference = Places[this.PlaceListbox.SelectedIndex].Refrence;
 
-            // Name and reference are appended unescaped. A name with "&" or "#" would split the
-            // query string that SearchMap receives.
-            this.NavigationService.Navigate(new Uri("/SearchMap.xaml?geo=" + geo +"&name="+ name+"&reference="+reference, UriKind.Relative));
+            // Name and reference are escaped, so a name with "&" or "#" reaches SearchMap whole.
+            this.NavigationService.Navigate(new Uri("/SearchMap.xaml?geo=" + geo +"&name="+ Uri.EscapeDataString(name)+"&reference="+Uri.EscapeDataString(reference), UriKind.Relative));
 
 
         }

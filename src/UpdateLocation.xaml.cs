@@ -10,6 +10,7 @@ using Microsoft.Phone.Controls;
 using System.Xml.Linq;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO.IsolatedStorage;
 
@@ -76,7 +77,7 @@ namespace TravelMate
 
 
         /// <summary>
-        /// Failures are swallowed, so no navigation happens and the user stays on this page.
+        /// On a failure no navigation happens: the user is told and stays on this page.
         /// </summary>
         void ReadWebRequestCallback(IAsyncResult callbackResult)
         {
@@ -99,7 +100,10 @@ namespace TravelMate
 
             catch (Exception ee)
             {
-
+                Dispatcher.BeginInvoke(() =>
+                {
+                    MessageBox.Show("The address could not be looked up, try again later.");
+                });
             }
         }
 
@@ -132,8 +136,8 @@ namespace TravelMate
             
             if (Places.Count > 0)
             {
-                (Application.Current as App).MyLat = Convert.ToDouble(Places[0].Lat);
-                (Application.Current as App).MyLng = Convert.ToDouble(Places[0].Lng);
+                (Application.Current as App).MyLat = Convert.ToDouble(Places[0].Lat, CultureInfo.InvariantCulture);
+                (Application.Current as App).MyLng = Convert.ToDouble(Places[0].Lng, CultureInfo.InvariantCulture);
                 (Application.Current as App).MyLocation = Places[0].Vicinity;
                 
             }

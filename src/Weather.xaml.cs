@@ -34,11 +34,11 @@ namespace TravelMate
         {
             base.OnNavigatedTo( e );
 
-            // The location text from the App is appended unchanged as the weather query value.
+            // The location text from the App is escaped into the weather query value.
             String url = "http://www.google.com/ig/api?weather=";
 
             String myW = ( App.Current as App ).MyLocation;
-            url += myW;
+            url += Uri.EscapeDataString( myW ?? "" );
             SendQuery( url);
 
         }
@@ -68,8 +68,17 @@ namespace TravelMate
                     // Controls can only be touched on the UI thread, and this callback runs on a
                     // background thread, so parsing is posted to the Dispatcher. The text is read
                     // into a local first so the lambda does not depend on the stream after it is
-                    // disposed.
-                    Dispatcher.BeginInvoke( () => ParseResults( results ) );
+                    // disposed. A reply that does not parse is swallowed there as well.
+                    Dispatcher.BeginInvoke( () =>
+                    {
+                        try
+                        {
+                            ParseResults( results );
+                        }
+                        catch ( Exception )
+                        {
+                        }
+                    } );
                 }
                 myResponse.Close();
             }
@@ -90,8 +99,8 @@ namespace TravelMate
             
             List<WeatherInfo> weatherinfo = new List<WeatherInfo>();
             
-            // XDocument.Parse throws on malformed XML. The service is expected to return a root
-            // with a weather element, which all three queries below read.
+            // XDocument.Parse throws on malformed XML, and the queries below throw on a root with
+            // no weather element; the caller swallows either, so the page keeps its defaults.
             XDocument doc = XDocument.Parse( results );
             // A problem_cause element means the service did not resolve the location. In that case
             // no title is set, and Unit_System keeps its previous value, which is "" on a first

@@ -186,23 +186,25 @@ namespace WindowsPhone
     /// </summary>
     public static class PhoneNetwork
     {
+        static Uri baseUri;
+
+        /// <summary>
+        /// A prefix registers only once, so a later call points the same prefixes elsewhere.
+        /// </summary>
         public static void PointAt(string baseUrl)
         {
-            foreach (string prefix in new[] { "http://maps.googleapis.com/", "https://maps.googleapis.com/", "http://www.google.com/" })
+            if (baseUri == null)
             {
-                WebRequest.RegisterPrefix(prefix, new Redirect(new Uri(baseUrl)));
+                foreach (string prefix in new[] { "http://maps.googleapis.com/", "https://maps.googleapis.com/", "http://www.google.com/" })
+                {
+                    WebRequest.RegisterPrefix(prefix, new Redirect());
+                }
             }
+            baseUri = new Uri(baseUrl);
         }
 
         sealed class Redirect : IWebRequestCreate
         {
-            readonly Uri baseUri;
-
-            public Redirect(Uri baseUri)
-            {
-                this.baseUri = baseUri;
-            }
-
             public WebRequest Create(Uri uri)
             {
                 return WebRequest.CreateHttp(new Uri(baseUri, uri.PathAndQuery));

@@ -29,6 +29,7 @@ namespace TravelMate.Tests
         [Fact]
         public void SetByAddressTakesTheFirstMatchKeepsItOnNoMatchAndRefusesBlank()
         {
+            CommaDecimalPhone();
             Start(false);
             Do("tap btnLocation");
             Do("tap btnSet");
@@ -48,6 +49,20 @@ namespace TravelMate.Tests
             Do("tap btnSet", Located);
             Assert.Equal(Library, Get<TextBlock>("tbMyLocation").Text);
             Assert.Equal(47.6067, Phone.App.MyLat);
+        }
+
+        [Fact]
+        public void FailedLookupsSaySo()
+        {
+            ServiceAnswers(503, "");
+            Start(true, Seattle);
+            Assert.True(Phone.Run(() => Get<TextBlock>("tbWait").Text == "Your address could not be found. Tap 'Change' to enter an address."));
+            Assert.Equal(Visibility.Visible, Get<Canvas>("canvasWait").Visibility);
+
+            Do("tap btnLocation");
+            Do("type tbLocation 4th Ave, Seattle");
+            Do("tap btnSet", () => Output.ToString().Contains("[message] The address could not be looked up, try again later."));
+            Assert.IsType<UpdateLocation>(Phone.Page);
         }
 
         [Fact]

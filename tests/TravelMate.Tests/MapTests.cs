@@ -21,6 +21,7 @@ namespace TravelMate.Tests
         [Fact]
         public void TappedResultIsPinnedOnTheMapWithItsDetails()
         {
+            CommaDecimalPhone();
             string[] shown = OpenFirst(1, "tap hlbCafe");
 
             Assert.Equal("47.6107,-122.3318", Phone.Page.NavigationContext.QueryString["geo"]);
@@ -51,6 +52,7 @@ namespace TravelMate.Tests
         [Fact]
         public void GetDirectionsGoesFromMyLocationToThePlace()
         {
+            CommaDecimalPhone();
             OpenFirst(1, "tap hlbCafe");
             Do("tap Get directions");
 

@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -21,6 +26,8 @@ namespace TravelMate.Tests
     {
         static readonly ApiServer Server = ApiServer.Start();
         readonly TextWriter console = Console.Out;
+        readonly CultureInfo culture = CultureInfo.CurrentCulture;
+        HttpListener service;
         protected readonly StringWriter Output = new StringWriter();
         protected Phone Phone;
 
@@ -77,9 +84,56 @@ namespace TravelMate.Tests
             return (Get<ListBox>("PlaceListbox").ItemsSource as List<Place>) ?? new List<Place>();
         }
 
+        /// <summary>
+        /// Makes the phone, until the test ends, one whose culture writes decimals with a comma.
+        /// </summary>
+        protected void CommaDecimalPhone()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        }
+
+        /// <summary>
+        /// Points the phone's network, until the test ends, at a service that answers every
+        /// request with this status and body.
+        /// </summary>
+        protected void ServiceAnswers(int status, string body)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            HttpListener listener = service = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        byte[] bytes = Encoding.UTF8.GetBytes(body);
+                        context.Response.StatusCode = status;
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            PhoneNetwork.PointAt(url);
+        }
+
         public void Dispose()
         {
             Console.SetOut(console);
+            CultureInfo.CurrentCulture = culture;
+            if (service != null)
+            {
+                service.Close();
+                PhoneNetwork.PointAt(Server.BaseUrl);
+            }
         }
     }
 }

@@ -11,6 +11,7 @@ namespace TravelMate.Tests
         [Fact]
         public void CategoryLinkListsThePlacesWithinTheRangeNearestFirst()
         {
+            CommaDecimalPhone();
             List<Place> places = Search(1, "tap hlbCafe");
 
             Assert.Equal(new[] { "Pine Street Coffee House", "Westlake Espresso Bar" }, places.Select(p => p.Name));
@@ -28,6 +29,17 @@ namespace TravelMate.Tests
 
             Assert.Equal(Visibility.Visible, Get<Canvas>("canvasWait").Visibility);
             Assert.Equal("No record found, increase search radius and try again.", Get<TextBlock>("tbWait").Text);
+        }
+
+        [Fact]
+        public void FailedSearchSaysSo()
+        {
+            Start(true, "47.6097,-122.3331");
+            Assert.True(Phone.Run(() => (Phone.App.MyLocation ?? "") != ""));
+            ServiceAnswers(503, "");
+            Do("tap hlbCafe", () => Phone.Page is SearchResult && Get<TextBlock>("tbWait").Text == "The search could not be done, try again later.");
+
+            Assert.Equal(Visibility.Visible, Get<Canvas>("canvasWait").Visibility);
         }
 
         [Fact]

@@ -23,13 +23,17 @@ namespace TravelMate.Tests
         }
 
         [Fact]
-        public void LocationOnWithGpsOffAsksToEnableLocationServices()
+        public void LocationOnWithGpsOffAsksToEnableLocationServicesUntilTheyAre()
         {
             Start(true);
             Phone.Run();
 
             Assert.Contains("[message] Location services must be enabled on your phone.", Output.ToString());
             Assert.Equal("Finding your location...", Get<TextBlock>("tbWait").Text);
+
+            System.Environment.SetEnvironmentVariable("PHONE_LOCATION", "47.6097,-122.3331");
+            Do("tap btnLocation");
+            Do("back", () => Phone.Page is MainPage && Get<TextBlock>("tbMyLocation").Text == "1000 4th Ave, Seattle, WA 98104, USA");
         }
 
         [Fact]

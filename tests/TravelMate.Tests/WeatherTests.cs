@@ -57,12 +57,23 @@ namespace TravelMate.Tests
         }
 
         [Fact]
-        public void NoKnownCityKeepsThePageDefaults()
+        public void NoKnownCityOrAReplyWithNoWeatherKeepsThePageDefaults()
         {
             Start(null);
             Do("tap hlbWeather");
             Phone.Run();
+            AssertDefaults();
 
+            ServiceAnswers(200, "<xml_api_reply version=\"1\"/>");
+            Do("back");
+            Do("tap hlbWeather");
+            Phone.Run();
+            AssertDefaults();
+        }
+
+        void AssertDefaults()
+        {
+            Assert.IsType<Weather>(Phone.Page);
             Assert.Equal("Weather", Get<TextBlock>("PageTitle").Text);
             Assert.Equal("Now", Get<TextBlock>("tbDay0").Text);
             Assert.Equal("", Get<TextBlock>("tbCondition0").Text);
