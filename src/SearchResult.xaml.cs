@@ -165,7 +165,7 @@ namespace TravelMate
         {
             if (string.IsNullOrEmpty(results)) return;
             Places = new List<Place>();
-            double meter, km;
+            double mile, km;
             XDocument xdoc = XDocument.Parse(results);
             var responseItems = from _result in xdoc.Descendants("result")
                                 select new Place
@@ -182,13 +182,12 @@ namespace TravelMate
            
                 foreach (Place place in responseItems)
                 {
-                     // Despite the variable name, this holds the distance in miles and feeds
-                     // Distance_mile, which drives the sort.
-                     meter = GeoCodeCalc.CalcDistance(myLat, myLng, Convert.ToDouble(place.Lat, CultureInfo.InvariantCulture), Convert.ToDouble(place.Lng, CultureInfo.InvariantCulture), GeoCodeCalcMeasurement.Miles);
+                     // The distance in miles feeds Distance_mile, which drives the sort.
+                     mile = GeoCodeCalc.CalcDistance(myLat, myLng, Convert.ToDouble(place.Lat, CultureInfo.InvariantCulture), Convert.ToDouble(place.Lng, CultureInfo.InvariantCulture), GeoCodeCalcMeasurement.Miles);
                      km = GeoCodeCalc.CalcDistance(myLat, myLng, Convert.ToDouble(place.Lat, CultureInfo.InvariantCulture), Convert.ToDouble(place.Lng, CultureInfo.InvariantCulture), GeoCodeCalcMeasurement.Kilometers);
                      // A fresh Place carrying both distances is stored, rather than the projected
                      // one.
-                     Places.Add(new Place(place.Name, place.Vicinity, place.Lat, place.Lng, meter, km, place.Refrence));
+                     Places.Add(new Place(place.Name, place.Vicinity, place.Lat, place.Lng, mile, km, place.Refrence));
               
             }
             try
