@@ -176,7 +176,7 @@ namespace TravelMate
                                     Name = _result.Element("name").Value,
                                     Lat = _result.Element("geometry").Element("location").Element("lat").Value,
                                     Lng = _result.Element("geometry").Element("location").Element("lng").Value,
-                                    Refrence = _result.Element("reference").Value
+                                    Reference = _result.Element("reference").Value
                                     
                                 };
            
@@ -187,7 +187,7 @@ namespace TravelMate
                      km = GeoCodeCalc.CalcDistance(myLat, myLng, Convert.ToDouble(place.Lat, CultureInfo.InvariantCulture), Convert.ToDouble(place.Lng, CultureInfo.InvariantCulture), GeoCodeCalcMeasurement.Kilometers);
                      // A fresh Place carrying both distances is stored, rather than the projected
                      // one.
-                     Places.Add(new Place(place.Name, place.Vicinity, place.Lat, place.Lng, mile, km, place.Refrence));
+                     Places.Add(new Place(place.Name, place.Vicinity, place.Lat, place.Lng, mile, km, place.Reference));
               
             }
             try
@@ -251,7 +251,7 @@ namespace TravelMate
             // in the same order. An index of -1 would throw.
             string geo = Places[this.PlaceListbox.SelectedIndex].Lat + "," +Places[this.PlaceListbox.SelectedIndex].Lng;
             string name = Places[this.PlaceListbox.SelectedIndex].Name;
-            string reference = Places[this.PlaceListbox.SelectedIndex].Refrence;
+            string reference = Places[this.PlaceListbox.SelectedIndex].Reference;
 
             // Name and reference are escaped, so a name with "&" or "#" reaches SearchMap whole.
             this.NavigationService.Navigate(new Uri("/SearchMap.xaml?geo=" + geo +"&name="+ Uri.EscapeDataString(name)+"&reference="+Uri.EscapeDataString(reference), UriKind.Relative));
@@ -276,7 +276,7 @@ namespace TravelMate
         /// <summary>
         /// Holds the place's "reference" value, which is passed on to SearchMap.
         /// </summary>
-        public string Refrence{ get; set; }
+        public string Reference{ get; set; }
 
         /// <summary>
         /// Used by the LINQ projection, which fills the properties through initializers.
@@ -291,7 +291,7 @@ namespace TravelMate
             Lng = lng;
             Distance_mile = distance_mile;
             Distance_km = distance_km;
-            Refrence = reference;
+            Reference = reference;
 
         }
     }
