@@ -37,8 +37,8 @@ namespace TravelMate
             // The location text from the App is escaped into the weather query value.
             String url = "http://www.google.com/ig/api?weather=";
 
-            String myW = ( App.Current as App ).MyLocation;
-            url += Uri.EscapeDataString( myW ?? "" );
+            String myLocation = ( App.Current as App ).MyLocation;
+            url += Uri.EscapeDataString( myLocation ?? "" );
             SendQuery( url);
 
         }
